@@ -1,0 +1,13 @@
+using NewApp.Views;
+using Xamarin.Forms;
+
+namespace NewApp
+{
+    public class App : Application
+    {
+        public App()
+        {
+            MainPage = new NavigationPage(new MainPage());
+        }
+    }
+}
