@@ -1,10 +1,12 @@
+using System;
+using System.IO;
 using NewApp;
 using NewApp.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
-// Connectivity is static.
+// Connectivity and Console are static.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class MainPageTests
@@ -65,13 +67,14 @@ public class MainPageTests
     }
 
     [Fact]
-    public void RetryOpensTheSiteAgain()
+    public void PhoneStartsTheAppAndRetryOpensTheSiteAgain()
     {
-        _webView.FollowLink(Menu);
-        Connectivity.SetNetworkAccess(NetworkAccess.None);
-        ((Button)_lblConnectivity.Children[6]).SendClicked();
+        var screens = new StringWriter();
+        Console.SetOut(screens);
+        Console.SetIn(new StringReader(Menu + "\noffline\nاعادة المحاولة\nonline"));
+        Android.App.Phone.Main();
 
-        Assert.Equal(Site, _webView.Shown);
+        Assert.EndsWith("----\nweb: " + Site + "\n", screens.ToString());
     }
 
     [Fact]
