@@ -55,6 +55,7 @@ public class MainPageTests
     public void WithoutInternetThePanelShowsAndTheLastPageComesBack()
     {
         _webView.FollowLink(Menu);
+        _webView.FollowLink("https://other.example/");
         Connectivity.SetNetworkAccess(NetworkAccess.None);
 
         Assert.StartsWith("<html>", _webView.Shown);

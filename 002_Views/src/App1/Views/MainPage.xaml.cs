@@ -62,6 +62,7 @@ namespace NewApp.Views
             if (!IsAllowedUrl(e.Url))
             {
                 e.Cancel = true;
+                return;
             }
             _lastURL = e.Url;
         }
