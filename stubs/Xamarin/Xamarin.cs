@@ -22,7 +22,6 @@ namespace Xamarin.Forms
     public class Page
     {
         internal bool HasNavigationBar = true;
-        public string Title { get; set; }
         public NavigationPage Navigation { get; internal set; }
         protected virtual bool OnBackButtonPressed() => false;
         public bool SendBackButtonPressed() => OnBackButtonPressed();
@@ -154,7 +153,7 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms.Xaml
 {
-    public enum XamlCompilationOptions { Skip, Compile }
+    public enum XamlCompilationOptions { Compile }
 
     public class XamlCompilationAttribute : Attribute
     {
