@@ -129,7 +129,7 @@ namespace NewApp.Views
             webView.Navigating += WebBrowserNavigating;
             webView.Navigated += WebOnEndNavigating;
 
-            webView.Source = URL;
+            webView.Source = _lastURL = URL;
 
             Connectivity.ConnectivityChanged += (sender, args) =>
             {
