@@ -26,7 +26,7 @@ namespace NewApp.Views
             Connectivity.ConnectivityChanged += (sender, args) =>
             {
                 ConnectivityCheck();
-            }; ;
+            };
             ConnectivityCheck();
             NavigationPage.SetHasNavigationBar(this, false);
         }
@@ -51,7 +51,7 @@ namespace NewApp.Views
             Connectivity.ConnectivityChanged += (sender, args) =>
             {
                 ConnectivityCheck();
-            }; ;
+            };
             ConnectivityCheck();
             NavigationPage.SetHasNavigationBar(this, false);
         }
@@ -134,7 +134,7 @@ namespace NewApp.Views
             Connectivity.ConnectivityChanged += (sender, args) =>
             {
                 ConnectivityCheck();
-            }; ;
+            };
             ConnectivityCheck();
         }
 
